@@ -1,0 +1,34 @@
+/*
+ * Handles a column-header click by toggling or resetting the sort state kept in the list's
+ * ListViewColumnSorter, then re-sorting the list.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace file_uploader7.models
+{
+    class ListViewHelper
+    {
+        public static void ListView_ColumnClick(object sender, ColumnClickEventArgs e)
+        {
+            ListView listView = sender as ListView;
+            // Clicking the column that is already sorted flips between ascending and descending.
+            // Clicking another column makes it the sort column and starts ascending. The list's
+            // ListViewItemSorter must be a ListViewColumnSorter, or the cast yields null and this
+            // line throws.
+            if (e.Column == ((sender as ListView).ListViewItemSorter as ListViewColumnSorter).SortColumn)
+            {
+                if ((listView.ListViewItemSorter as ListViewColumnSorter).Order == SortOrder.Ascending)
+                { (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Descending; }
+                else
+                { (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending; }
+            }
+            else
+            {
+                (listView.ListViewItemSorter as ListViewColumnSorter).SortColumn = e.Column;
+                (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending;
+            }
+            ((ListView)sender).Sort();
+        }
+    }
+}

@@ -51,7 +51,7 @@ namespace file_uploader7.define
         /// <summary>
         /// 文件转移服务器IP
         /// </summary>
-        public static string serverip = "192.168.1.105";
+        public static string serverip = ConfigurationManager.AppSettings["serverip"];
         /// <summary>
         /// 文件转移服务器路径
         /// </summary>

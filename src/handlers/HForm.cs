@@ -354,7 +354,9 @@ namespace file_uploader7.handlers
         public void ListviewLoad(List<AllData> alist, ListView li, string status, ListBox lbox)
         {
             Vars.idFile_md5Dic.Clear();
-            li.Items.Clear();
+            Vars.mixDataList.Clear();
+            Form1.lviLsit.Clear();
+            li.VirtualListSize = 0;
             if (alist == null)
             {
                 return;
@@ -473,8 +475,8 @@ namespace file_uploader7.handlers
 
             sw.Restart();
             li.VirtualMode = true;
-            li.VirtualListSize = Form1.lviLsit.Count;
             li.RetrieveVirtualItem += Li_RetrieveVirtualItem;
+            li.VirtualListSize = Form1.lviLsit.Count;
             sw.Stop();
             ShowListboxDown(lbox, "数据渲染时间：" + Math.Round(sw.Elapsed.TotalSeconds, 2));
         }

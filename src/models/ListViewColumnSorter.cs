@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace file_uploader7.models
 {
-    public class ListViewColumnSorter : IComparer<ListViewItem>
+    public class ListViewColumnSorter : IComparer<ListViewItem>, IComparer
     {
         private int ColumnToSort;
         private SortOrder OrderOfSort;
@@ -71,6 +71,11 @@ namespace file_uploader7.models
             {
                 return 0;
             }
+        }
+
+        int IComparer.Compare(object x, object y)
+        {
+            return Compare((ListViewItem)x, (ListViewItem)y);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 /*
  * Handles a column-header click by toggling or resetting the sort state kept in the list's
- * ListViewColumnSorter, then re-sorting the list.
+ * ListViewColumnSorter, then ordering Form1.lviLsit with it and redrawing the list, which is in
+ * VirtualMode, where ListView.Sort() throws.
  */
 using System;
 using System.Windows.Forms;
@@ -28,7 +29,8 @@ namespace file_uploader7.models
                 (listView.ListViewItemSorter as ListViewColumnSorter).SortColumn = e.Column;
                 (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending;
             }
-            ((ListView)sender).Sort();
+            Form1.lviLsit.Sort(listView.ListViewItemSorter as ListViewColumnSorter);
+            listView.Invalidate();
         }
     }
 }

@@ -1,5 +1,5 @@
 /*
- * Opens a PDF once in the constructor, records its page count, space-separated word count and file
+ * Opens a PDF once in the constructor, records its page count, whitespace-split word count and file
  * length, then closes the reader. A missing or unreadable file leaves every figure at zero and
  * isPdfInUse false.
  */
@@ -93,9 +93,9 @@ namespace file_uploader7.models
         {
             int n = -1;
             string allcontent = GetAllContent();
-            // Splits only on spaces, so line breaks join words: "a b", a newline, then "c d"
-            // counts as 3. Empty text gives -1.
-            n = string.IsNullOrEmpty(allcontent) ? -1 : allcontent.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).Length;
+            // Splits on any white space, so "a b", a newline, then "c d" counts as 4. Empty text
+            // gives -1.
+            n = string.IsNullOrEmpty(allcontent) ? -1 : allcontent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length;
             return n;
         }
 

@@ -64,7 +64,7 @@ namespace file_uploader7.define
 
         public static string Scb_status = "cb_status";
         public static string Sdl_status = "dl_status";
-        public static string Szr_status = "zr_ststus";
+        public static string Szr_status = "zr_status";
 
         public static string Sdb_name = "db_name";
         public static string Sref_domain = "ref_domain";

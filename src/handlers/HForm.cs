@@ -61,10 +61,12 @@ namespace file_uploader7.handlers
             reqget.Method = "get";//请求头方法
             try
             {
-                HttpWebResponse getpost = reqget.GetResponse() as HttpWebResponse;
-                Stream getstream = getpost.GetResponseStream();
-                StreamReader reader = new StreamReader(getstream, Encoding.UTF8);
-                strresult = reader.ReadToEnd();
+                using (HttpWebResponse getpost = reqget.GetResponse() as HttpWebResponse)
+                using (Stream getstream = getpost.GetResponseStream())
+                using (StreamReader reader = new StreamReader(getstream, Encoding.UTF8))
+                {
+                    strresult = reader.ReadToEnd();
+                }
 
             }
             catch (Exception ex)
@@ -131,8 +133,11 @@ namespace file_uploader7.handlers
                 if (response == null)
                     return ex.Message;
 
-                StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
-                strresult = sr.ReadToEnd();
+                using (response)
+                using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false))
+                {
+                    strresult = sr.ReadToEnd();
+                }
             }
             return strresult;
         }
@@ -191,6 +196,7 @@ namespace file_uploader7.handlers
             }
             catch
             {
+                MessageBox.Show(content);
             }
 
 
@@ -265,7 +271,7 @@ namespace file_uploader7.handlers
             if (!File.Exists(path))
             {
                 FileStream fs = new FileStream(path, FileMode.Create);
-                byte[] data = System.Text.Encoding.Default.GetBytes(errorInfo);
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(errorInfo + Environment.NewLine);
                 fs.Write(data, 0, data.Length);
                 fs.Flush();
                 fs.Close();
@@ -312,7 +318,7 @@ namespace file_uploader7.handlers
                 {
                     if (count > 0)
                         sb.Append("&");
-                    sb.Append(kv.Key + "=" + kv.Value);
+                    sb.Append(kv.Key + "=" + Uri.EscapeDataString(kv.Value));
                     count++;
                 }
             }
@@ -332,6 +338,7 @@ namespace file_uploader7.handlers
             }
             catch
             {
+                ShowListboxDown(lbox, content);
             }
             sw2.Stop();
             ShowListboxDown(lbox, "序列化get数据：" + Math.Round(sw2.Elapsed.TotalSeconds, 2));

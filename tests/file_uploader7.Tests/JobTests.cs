@@ -139,6 +139,12 @@ namespace file_uploader7.Tests
             form.btnSearch.PerformClick();
             Assert.Equal(new[] { "10" }, Column(0));
             Assert.Single(Form1.lviLsit);
+
+            form.dtpFrom.Checked = false;
+            form.cbStatusName.SelectedItem = "zr";
+            form.cbStatusValue.SelectedItem = "1:已注入";
+            form.btnSearch.PerformClick();
+            Assert.Equal(new[] { "9" }, Column(0));
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace file_uploader7
     public class Form1 : Form
     {
         public static StringBuilder sbError = new StringBuilder();
-        public static List<ListViewItem> lviLsit = new List<ListViewItem>();
+        public static List<ListViewItem> lviList = new List<ListViewItem>();
 
         internal ComboBox cbTable = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
         internal ComboBox cbConditionName = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 90 };
@@ -204,7 +204,7 @@ namespace file_uploader7
         {
             HForm h = new HForm();
             string table = cbTable.Text;
-            var items = listView1.SelectedIndices.Cast<int>().Select(i => lviLsit[i]).ToList();
+            var items = listView1.SelectedIndices.Cast<int>().Select(i => lviList[i]).ToList();
             items.ForEach(x => x.SubItems[Vars.selectedStatusColumnIndex].Text = Vars.yesStr);
             foreach (var item in items)
             {

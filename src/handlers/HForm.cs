@@ -362,7 +362,7 @@ namespace file_uploader7.handlers
         {
             Vars.idFile_md5Dic.Clear();
             Vars.mixDataList.Clear();
-            Form1.lviLsit.Clear();
+            Form1.lviList.Clear();
             li.VirtualListSize = 0;
             if (alist == null)
             {
@@ -472,7 +472,7 @@ namespace file_uploader7.handlers
                 item.Tag = mixData.dl_status.ToString();
                 item.SubItems[0].Tag = mixData.file_md5;
 
-                Form1.lviLsit.Add(item);
+                Form1.lviList.Add(item);
                 Vars.mixDataList.Add(mixData);
 
 
@@ -483,21 +483,21 @@ namespace file_uploader7.handlers
             sw.Restart();
             li.VirtualMode = true;
             li.RetrieveVirtualItem += Li_RetrieveVirtualItem;
-            li.VirtualListSize = Form1.lviLsit.Count;
+            li.VirtualListSize = Form1.lviList.Count;
             sw.Stop();
             ShowListboxDown(lbox, "数据渲染时间：" + Math.Round(sw.Elapsed.TotalSeconds, 2));
         }
 
         private void Li_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e)
         {
-            if (Form1.lviLsit == null || Form1.lviLsit.Count == 0)
+            if (Form1.lviList == null || Form1.lviList.Count == 0)
             {
                 return;
             }
-            e.Item = Form1.lviLsit[e.ItemIndex];
-            if (e.ItemIndex == Form1.lviLsit.Count)
+            e.Item = Form1.lviList[e.ItemIndex];
+            if (e.ItemIndex == Form1.lviList.Count)
             {
-                Form1.lviLsit = null;
+                Form1.lviList = null;
             }
         }
         #endregion

@@ -1,6 +1,6 @@
 /*
  * Handles a column-header click by toggling or resetting the sort state kept in the list's
- * ListViewColumnSorter, then ordering Form1.lviLsit with it and redrawing the list, which is in
+ * ListViewColumnSorter, then ordering Form1.lviList with it and redrawing the list, which is in
  * VirtualMode, where ListView.Sort() throws.
  */
 using System;
@@ -29,7 +29,7 @@ namespace file_uploader7.models
                 (listView.ListViewItemSorter as ListViewColumnSorter).SortColumn = e.Column;
                 (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending;
             }
-            Form1.lviLsit.Sort(listView.ListViewItemSorter as ListViewColumnSorter);
+            Form1.lviList.Sort(listView.ListViewItemSorter as ListViewColumnSorter);
             listView.Invalidate();
         }
     }

@@ -138,7 +138,7 @@ namespace file_uploader7.Tests
             form.dtpFrom.Value = new DateTime(2024, 4, 1);
             form.btnSearch.PerformClick();
             Assert.Equal(new[] { "10" }, Column(0));
-            Assert.Single(Form1.lviLsit);
+            Assert.Single(Form1.lviList);
 
             form.dtpFrom.Checked = false;
             form.cbStatusName.SelectedItem = "zr";

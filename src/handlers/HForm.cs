@@ -56,14 +56,14 @@ namespace file_uploader7.handlers
             string strresult = string.Empty;
             //创建get请求
             Uri uri = new Uri(url);//请求转化Uri
-            HttpWebRequest reqget = WebRequest.Create(uri) as HttpWebRequest;
-            reqget.Timeout = 60 * 1000;
-            reqget.Method = "get";//请求头方法
+            HttpWebRequest request = WebRequest.Create(uri) as HttpWebRequest;
+            request.Timeout = 60 * 1000;
+            request.Method = "get";//请求头方法
             try
             {
-                using (HttpWebResponse getpost = reqget.GetResponse() as HttpWebResponse)
-                using (Stream getstream = getpost.GetResponseStream())
-                using (StreamReader reader = new StreamReader(getstream, Encoding.UTF8))
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
                 {
                     strresult = reader.ReadToEnd();
                 }
@@ -148,7 +148,7 @@ namespace file_uploader7.handlers
         /// <summary>
         /// 判断对象是否全部为空
         /// </summary>
-        public bool IsNotNull(object ob)
+        public bool IsAllNull(object ob)
         {
             bool isallnull = true;
             if (ob == null)
@@ -375,10 +375,10 @@ namespace file_uploader7.handlers
             {
                 ListViewItem item = new ListViewItem();
 
-                List<DbnameCatetory> dbnameCateorty = null;
+                List<DbnameCatetory> dbnameCategory = null;
                 try
                 {
-                    dbnameCateorty = JsonConvert.DeserializeObject<List<DbnameCatetory>>(ad.db_json);
+                    dbnameCategory = JsonConvert.DeserializeObject<List<DbnameCatetory>>(ad.db_json);
                 }
                 catch
                 {
@@ -424,10 +424,10 @@ namespace file_uploader7.handlers
                     Vars.idFile_md5Dic.Add(mixData.id, null);
 
                 //添加数据库名
-                if (dbnameCateorty != null)
+                if (dbnameCategory != null)
                 {
-                    if (dbnameCateorty.Count > 0)
-                        mixData.db_name = dbnameCateorty[0].db_name;
+                    if (dbnameCategory.Count > 0)
+                        mixData.db_name = dbnameCategory[0].db_name;
                 }
 
 
@@ -507,9 +507,9 @@ namespace file_uploader7.handlers
         /// <summary>
         /// 得到盘的剩余空间
         /// </summary>
-        /// <param name="pan">参数C:\\</param>
+        /// <param name="drive">参数C:\\</param>
         /// <returns></returns>
-        public decimal ListDiskQuota(string pan)
+        public decimal ListDiskQuota(string drive)
         {
             ManagementObjectSearcher disks = new ManagementObjectSearcher("SELECT   *   FROM   Win32_LogicalDisk");
             decimal m;
@@ -517,7 +517,7 @@ namespace file_uploader7.handlers
             ManagementObjectCollection collection = disks.Get();
             foreach (ManagementObject disk in collection)
             {
-                if (disk["Caption"].ToString() == pan.ToUpper())
+                if (disk["Caption"].ToString() == drive.ToUpper())
                 {
                     try
                     {
@@ -567,11 +567,11 @@ namespace file_uploader7.handlers
         public string EncodeStr(string ss)
         {
             string encrypt = string.Empty;
-            byte[] WBKey = Encoding.UTF8.GetBytes("12345678901234567890123456789012");// 32位密钥
+            byte[] key = Encoding.UTF8.GetBytes("12345678901234567890123456789012");// 32位密钥
             byte[] buffer = Encoding.UTF8.GetBytes(ss);
 
             RijndaelManaged managed = new RijndaelManaged();
-            managed.Key = WBKey;
+            managed.Key = key;
             managed.Mode = System.Security.Cryptography.CipherMode.ECB;
             managed.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
 
@@ -592,11 +592,11 @@ namespace file_uploader7.handlers
         {
             string decrypt = string.Empty;
 
-            byte[] WBKey = Encoding.UTF8.GetBytes("12345678901234567890123456789012");//获取32位key数组
+            byte[] key = Encoding.UTF8.GetBytes("12345678901234567890123456789012");//获取32位key数组
             byte[] buffer = Convert.FromBase64String(ss);
 
             RijndaelManaged managed= new RijndaelManaged();
-            managed.Key = WBKey;
+            managed.Key = key;
             managed.Mode = System.Security.Cryptography.CipherMode.ECB;
             managed.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             ICryptoTransform transform = managed.CreateDecryptor();
@@ -719,22 +719,22 @@ namespace file_uploader7.handlers
             if (lv.SelectedIndices.Count > 0)
             {
 
-                ListViewItem sss = lv.GetItemAt(p.X, p.Y);
+                ListViewItem item = lv.GetItemAt(p.X, p.Y);
 
-                if (sss == null)
+                if (item == null)
                 {
                     MessageBox.Show("复制失败！");
                     return;
                 }
 
-                ListViewItem.ListViewSubItem sss2 = sss.GetSubItemAt(p.X, p.Y);
+                ListViewItem.ListViewSubItem subItem = item.GetSubItemAt(p.X, p.Y);
 
-                var ss = sss2.Text;
+                var text = subItem.Text;
 
 
                 try
                 {
-                    Clipboard.SetDataObject(ss);
+                    Clipboard.SetDataObject(text);
                 }
                 catch (Exception ex)
                 {

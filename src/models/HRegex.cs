@@ -8,11 +8,11 @@ namespace file_uploader7.models
 {
     class HRegex
     {
-        private Regex userShotName = new Regex(@"(rec_cb_){1}(?<tableShortName>.*)(_\d{4}){1}");
+        private Regex tableShortNameRegex = new Regex(@"(rec_cb_){1}(?<tableShortName>.*)(_\d{4}){1}");
 
         public string GetShortName(string tableName)
         {
-            return userShotName.Match(tableName).Groups["tableShortName"].Value;
+            return tableShortNameRegex.Match(tableName).Groups["tableShortName"].Value;
         }
     }
 }

@@ -512,8 +512,7 @@ namespace file_uploader7.handlers
         public decimal ListDiskQuota(string drive)
         {
             ManagementObjectSearcher disks = new ManagementObjectSearcher("SELECT   *   FROM   Win32_LogicalDisk");
-            decimal m;
-            m = 0m;
+            decimal m = 0m;
             ManagementObjectCollection collection = disks.Get();
             foreach (ManagementObject disk in collection)
             {
@@ -566,7 +565,6 @@ namespace file_uploader7.handlers
         /////////////////////////////////////////////////
         public string EncodeStr(string ss)
         {
-            string encrypt = string.Empty;
             byte[] key = Encoding.UTF8.GetBytes("12345678901234567890123456789012");// 32位密钥
             byte[] buffer = Encoding.UTF8.GetBytes(ss);
 
@@ -578,8 +576,7 @@ namespace file_uploader7.handlers
             ICryptoTransform transform = managed.CreateEncryptor();
             buffer = transform.TransformFinalBlock(buffer, 0, buffer.Length);
 
-            encrypt = Convert.ToBase64String(buffer);
-            return encrypt;
+            return Convert.ToBase64String(buffer);
         }
         #endregion
 
@@ -590,8 +587,6 @@ namespace file_uploader7.handlers
         /////////////////////////////////////////////////
         public string DecodeStr(string ss)
         {
-            string decrypt = string.Empty;
-
             byte[] key = Encoding.UTF8.GetBytes("12345678901234567890123456789012");//获取32位key数组
             byte[] buffer = Convert.FromBase64String(ss);
 
@@ -602,8 +597,7 @@ namespace file_uploader7.handlers
             ICryptoTransform transform = managed.CreateDecryptor();
             buffer = transform.TransformFinalBlock(buffer, 0, buffer.Length);
 
-            decrypt = System.Text.Encoding.UTF8.GetString(buffer);
-            return decrypt;
+            return Encoding.UTF8.GetString(buffer);
         }
         #endregion
 
@@ -620,9 +614,8 @@ namespace file_uploader7.handlers
 
         public string ReadTxt(string path)
         {
-            string content = "";
             StreamReader sr = new StreamReader(path, Encoding.UTF8);
-            content = sr.ReadToEnd();
+            string content = sr.ReadToEnd();
             sr.Close();
             return content;
         }
@@ -759,9 +752,7 @@ namespace file_uploader7.handlers
 
             Vars.tableUrl = WhichBaseUrl();
 
-            string str = Vars.tableUrl;
-
-            if (str.ToLower().Contains("141"))
+            if (Vars.tableUrl.ToLower().Contains("141"))
                 tssl.Text = "内网";
             else
                 tssl.Text = "外网";

@@ -36,25 +36,20 @@ namespace file_uploader7.models
         public int Compare(ListViewItem x, ListViewItem y)
         {
             int compareResult;
-            ListViewItem listviewX, listviewY;
-    
-            // 类型转换 
-            listviewX = x;
-            listviewY = y;
             // Each item must have a subitem at SortColumn; column 0 is the item's own text.
-            string _x = listviewX.SubItems[ColumnToSort].Text;
-            string _y = listviewY.SubItems[ColumnToSort].Text;
+            string xText = x.SubItems[ColumnToSort].Text;
+            string yText = y.SubItems[ColumnToSort].Text;
             
-            int _xx, _yy;
+            int xNumber, yNumber;
             // Both cells must parse for a numeric comparison, so 9 sorts before 10. If either
             // fails, the string comparison puts 10 before 9.
-            if (int.TryParse(_x, out _xx) && int.TryParse(_y, out _yy))
+            if (int.TryParse(xText, out xNumber) && int.TryParse(yText, out yNumber))
             {
-                compareResult = CompareInt(_xx, _yy);
+                compareResult = CompareInt(xNumber, yNumber);
             }
             else
             {
-                compareResult = ObjectCompare.Compare(_x, _y);
+                compareResult = ObjectCompare.Compare(xText, yText);
             }
             // 升序
             if (OrderOfSort == SortOrder.Ascending)

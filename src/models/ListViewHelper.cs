@@ -13,23 +13,24 @@ namespace file_uploader7.models
         public static void ListView_ColumnClick(object sender, ColumnClickEventArgs e)
         {
             ListView listView = sender as ListView;
+            ListViewColumnSorter sorter = listView.ListViewItemSorter as ListViewColumnSorter;
             // Clicking the column that is already sorted flips between ascending and descending.
             // Clicking another column makes it the sort column and starts ascending. The list's
             // ListViewItemSorter must be a ListViewColumnSorter, or the cast yields null and this
             // line throws.
-            if (e.Column == ((sender as ListView).ListViewItemSorter as ListViewColumnSorter).SortColumn)
+            if (e.Column == sorter.SortColumn)
             {
-                if ((listView.ListViewItemSorter as ListViewColumnSorter).Order == SortOrder.Ascending)
-                { (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Descending; }
+                if (sorter.Order == SortOrder.Ascending)
+                { sorter.Order = SortOrder.Descending; }
                 else
-                { (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending; }
+                { sorter.Order = SortOrder.Ascending; }
             }
             else
             {
-                (listView.ListViewItemSorter as ListViewColumnSorter).SortColumn = e.Column;
-                (listView.ListViewItemSorter as ListViewColumnSorter).Order = SortOrder.Ascending;
+                sorter.SortColumn = e.Column;
+                sorter.Order = SortOrder.Ascending;
             }
-            Form1.lviList.Sort(listView.ListViewItemSorter as ListViewColumnSorter);
+            Form1.lviList.Sort(sorter);
             listView.Invalidate();
         }
     }

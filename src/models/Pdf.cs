@@ -44,9 +44,8 @@ namespace file_uploader7.models
                 // path.
                 isPdfInUse = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string str = ex.Message;
                 if (pr != null) { pr.Close(); pr.Dispose(); }
                 return;
             }
@@ -64,14 +63,12 @@ namespace file_uploader7.models
 
         public string GetStr(string path)
         {
-            string str = string.Empty;
             // Reads the whole file as text in the system's default ANSI code page, without using
             // pr.
             using (System.IO.StreamReader sr = new System.IO.StreamReader(path, Encoding.Default))
             {
-                str = sr.ReadToEnd();
+                return sr.ReadToEnd();
             }
-            return str;
         }
 
         /// <summary>
@@ -80,9 +77,7 @@ namespace file_uploader7.models
         /// <returns></returns>
         internal int GetPages()
         {
-            int n = -1;
-            n = pr.NumberOfPages;
-            return n;
+            return pr.NumberOfPages;
         }
 
         /// <summary>
@@ -91,12 +86,10 @@ namespace file_uploader7.models
         /// <returns></returns>
         internal int GetPdfWordsLength()
         {
-            int n = -1;
             string allcontent = GetAllContent();
             // Splits on any white space, so "a b", a newline, then "c d" counts as 4. Empty text
             // gives -1.
-            n = string.IsNullOrEmpty(allcontent) ? -1 : allcontent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length;
-            return n;
+            return string.IsNullOrEmpty(allcontent) ? -1 : allcontent.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length;
         }
 
         internal string GetAllContent()
